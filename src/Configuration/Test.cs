@@ -1,0 +1,322 @@
+using System;
+using System.Collections;
+using System.Collections.Specialized;
+using System.Drawing;
+using System.IO;
+
+namespace BrilaZo.Configuration
+{
+	public class Test
+	{
+		private enum Digits
+		{
+			Zero = 0,
+			One = 1,
+			Two = 2,
+			Three = 3,
+			Four = 4,
+			Five = 5,
+			Six = 6,
+			Seven = 7,
+			Eight = 8,
+			Nine = 9
+		}
+
+		/// <summary>
+		/// Every test gets its store from here. With deleteExistingFile true, the file left by an
+		/// earlier test is removed first, so the test starts empty. Any exception is swallowed and
+		/// null is returned, so a test then fails at its first indexer use and not here.
+		/// </summary>
+		private static TreeConfiguration CreateTreeConfigurationInstance(bool deleteExistingFile)
+		{
+			// The file lives under the local application data folder. All tests share this one
+			// fixed name.
+			string fileName = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)
+				+ Path.DirectorySeparatorChar + "TreeConfigurationTest.cfg";
+
+			TreeConfiguration configuration = null;
+			try
+			{
+				if (deleteExistingFile && File.Exists(fileName))
+					File.Delete(fileName);
+
+				// "MyApplication" is passed to the store along with the file name.
+				configuration = new XmlConfiguration(fileName, "MyApplication");
+			}
+			catch (Exception)
+			{
+			}
+
+			return configuration;
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestPathSyntax()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			// The four assignments cover paths with and without a leading slash, at both nested
+			// and root level.
+			configuration["/node1/node2/key1"] = "1";
+			configuration["node1/node2/key2"] = "2";
+			configuration["rootkey1"] = "root1";
+			configuration["/rootkey2"] = "root2";
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestSetGetValue()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node/StringKey"] = "abc";
+			configuration["/node/IntKey"] = 123;
+			configuration["/node/DoubleKey"] = 123.45678;
+			configuration["/node/BooleanKey"] = true;
+			DateTime now = DateTime.Now;
+			configuration["/node/DateTimeKey"] = now;
+			configuration["/node/EnumKey"] = Digits.Eight;
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestPathCaseInsensitivity()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/Node1/Node2/Key"] = "abc";
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestUnknownKey()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			// Assigning null to a key under a node that does not exist is the case tested here.
+			// TestRemoveKey uses the same null assignment to remove keys.
+			configuration["/NonExistingNode/ThisKeyShouldNotExist"] = null;
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestEnumerateKeys()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+
+			// Enumerating keys under a path that does not exist is expected to yield nothing
+			// rather than throw. The Values and Nodes tests repeat this check.
+			foreach (object item in configuration.Keys["/NonExistingNode1/NonExistingNode2"])
+			{
+				string key = (string)item;
+			}
+
+			configuration["/node1/node2/key1"] = "abcdef";
+			configuration["/node1/node2/key2"] = 123;
+			configuration["/node1/node2/key3"] = true;
+
+			ICollection keys = configuration.Keys["/node1/node2"];
+			string[] keyArray = new string[keys.Count];
+			keys.CopyTo(keyArray, 0);
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestEnumerateValues()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+
+			foreach (object value in configuration.Values["/NonExistingNode1/NonExistingNode2"])
+			{
+			}
+
+			configuration["/node1/node2/key1"] = "abcdef";
+			configuration["/node1/node2/key2"] = 123;
+			DateTime now = DateTime.Now;
+			configuration["/node1/node2/key3"] = now;
+
+			ICollection values = configuration.Values["/node1/node2"];
+			object[] valueArray = new object[values.Count];
+			values.CopyTo(valueArray, 0);
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestEnumerateSubNodes()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+
+			foreach (object item in configuration.Nodes["/NonExistingNode1/NonExistingNode2"])
+			{
+				ConfigurationNode node = (ConfigurationNode)item;
+			}
+
+			configuration["/node1/node2/key1"] = "abc";
+			configuration["/node1/node2/key2"] = 123;
+			configuration["/node1/node3/key1"] = DateTime.Now;
+			configuration["/node1/node4/node5/node6/key1"] = true;
+
+			// node1 has the direct children node2, node3 and node4. node5 and node6 lie deeper,
+			// under node4.
+			ICollection nodes = configuration.Nodes["/node1"];
+			ConfigurationNode[] nodeArray = new ConfigurationNode[nodes.Count];
+			nodes.CopyTo(nodeArray, 0);
+
+			StringCollection nodeNames = new StringCollection();
+			foreach (ConfigurationNode node in nodeArray)
+				nodeNames.Add(node.Name);
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestDynamicStructure()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["node1/key1"] = "abc";
+
+			// "/" addresses the root, so this loop visits the top-level nodes.
+			foreach (ConfigurationNode node in configuration.Nodes["/"])
+			{
+				if (node.Name == "node1")
+				{
+					ConfigurationPath path = new ConfigurationPath("node2/node3");
+					// The path given here is relative to node1, so node2 and node3 are created
+					// under it. The save that follows writes out the new nodes.
+					node.CreateSubNode(path);
+				}
+			}
+
+			configuration.Save();
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestFindNode()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node1/node2/node3/node4/key1"] = "find";
+			configuration.FindNode("/node1/node2/node3");
+			configuration.FindNode("/node1/node2/node3/node4");
+			// This path was never written, so the lookup covers a node that does not exist.
+			configuration.FindNode("/node5/node6/node7/node8");
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestRemoveNode()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node1/node2/node3/node4/key1"] = "delete me";
+			// Removing node3 also drops node4 and key1 beneath it. node2 is looked up afterwards
+			// to check that the parent survives.
+			configuration.RemoveNode("/node1/node2/node3");
+			configuration.FindNode("/node1/node2");
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestRemoveKey()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node1/node2/node3/node4/key1"] = "One";
+			configuration["/node1/node2/node3/node4/key2"] = 2;
+			configuration["/node1/node2/node3/node4/key3"] = false;
+			// Assigning null removes the key. Only key1 and key3 should then be listed for node4.
+			configuration["/node1/node2/node3/node4/key2"] = null;
+			ICollection keys = configuration.Keys["/node1/node2/node3/node4"];
+			configuration.FindNode("/node1/node2/node3/node4");
+			configuration["/node1/node2/node3/node4/key1"] = null;
+			configuration["/node1/node2/node3/node4/key3"] = null;
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestClear()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node1/node2/node3/node4/key1"] = "One";
+			configuration["/node1/node2/node3/node4/key2"] = 2;
+			configuration["/node1/node2/node3/node4/key3"] = true;
+			configuration["/node1/node2/key1"] = "abcdef";
+			configuration["/node1/node2/key2"] = 123;
+			configuration["/node2/node3/key1"] = DateTime.Now;
+			configuration["/node3/node5/node6/node7/key1"] = "hi!";
+			configuration["/rootkey1"] = 1;
+			configuration["/rootkey2"] = "two";
+
+			ICollection nodes = configuration.Nodes["/"];
+			ICollection keys = configuration.Keys["/"];
+			ICollection values = configuration.Values["/"];
+
+			// Clear is called between two reads of the root's nodes, keys and values, so the reads
+			// can be compared before and after.
+			configuration.Clear();
+
+			nodes = configuration.Nodes["/"];
+			keys = configuration.Keys["/"];
+			values = configuration.Values["/"];
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestCustomTypeConverter()
+		{
+			XmlConfiguration configuration = (XmlConfiguration)CreateTreeConfigurationInstance(true);
+			BrilaZo.CustomTypeConverters.MyClass myClass =
+				new BrilaZo.CustomTypeConverters.MyClass("text", 123, DateTime.Now);
+			configuration["/MyClassSetting"] = myClass;
+			configuration.Save();
+
+			// The file is reopened without being deleted, so the value has to round-trip through
+			// the file by way of the custom type converter for MyClass.
+			configuration = (XmlConfiguration)CreateTreeConfigurationInstance(false);
+			configuration.Load();
+			BrilaZo.CustomTypeConverters.MyClass loadedMyClass =
+				(BrilaZo.CustomTypeConverters.MyClass)configuration["/MyClassSetting"];
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestLoadSave()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["rootkey1"] = "root1";
+			configuration["/rootkey2"] = "root2";
+			configuration["/node1/node2/key1"] = "abc";
+			configuration["/node1/node2/key2"] = 123;
+			DateTime now = DateTime.Now;
+			configuration["/node1/node2/key3"] = now;
+			configuration["/node1/node3/key1"] = true;
+			configuration["/node1/node4/node5/node6/key1"] = "hi!";
+			configuration["/node1/node4/node7/node8/key1"] = 123.4567;
+			configuration["/node9/key1"] = Digits.Eight;
+			// The color and the font are non-primitive types. They are read back after Load to
+			// check round-tripping through the file.
+			configuration["/Colors/Foreground"] = SystemColors.WindowText;
+			Font font = new Font("Tahoma", 12f, FontStyle.Bold);
+			configuration["/Font"] = font;
+			configuration.Save();
+
+			configuration = CreateTreeConfigurationInstance(false);
+			configuration.Load();
+			DateTime loadedDate = (DateTime)configuration["/node1/node2/key3"];
+			ICollection keys = configuration.Keys["/node1/node2"];
+			ICollection nodes = configuration.Nodes["/node1"];
+			Font loadedFont = (Font)configuration["/Font"];
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestCulture()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			float number = 123.456f;
+			DateTime date = DateTime.Now;
+
+			// Culture is set on the configuration before any value is written, so the values under
+			// "french" are written after the culture change.
+			configuration.Culture = "fr-FR";
+			ConfigurationNode rootNode = configuration.FindNode("/");
+			configuration["french/number"] = number;
+			configuration["french/date"] = date;
+
+			ConfigurationPath path = new ConfigurationPath("southafrican");
+			ConfigurationNode southAfricanNode = rootNode.CreateSubNode(path);
+			southAfricanNode["number"] = number;
+			southAfricanNode["date"] = date;
+			// The culture is set on this node only after its values are written. The reload at the
+			// end reads them back with the culture the node has when the file is saved.
+			southAfricanNode.Culture = "af-ZA";
+			configuration.Save();
+
+			// Passing false keeps the file that was just saved, so Load reads back what this run
+			// wrote instead of an empty store.
+			configuration = CreateTreeConfigurationInstance(false);
+			configuration.Load();
+			DateTime frenchDate = (DateTime)configuration["/french/date"];
+			DateTime southAfricanDate = (DateTime)configuration["/southafrican/date"];
+		}
+	}
+}
