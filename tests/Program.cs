@@ -6,8 +6,8 @@ using BrilaZo.UnitTest;
 namespace BrilaZo.Tests
 {
     /// <summary>
-    /// Runs the [TestMethod]s of the TreeConfiguration assembly (Test.cs) through TestRunner.
-    /// Exits non-zero at the first test that throws.
+    /// Checks TestRunner's rules, then runs the [TestMethod]s of the TreeConfiguration assembly
+    /// (Test.cs) through it. Exits non-zero at the first test that throws.
     /// </summary>
     public class Program
     {
@@ -16,6 +16,7 @@ namespace BrilaZo.Tests
             Assembly asm = typeof(BrilaZo.Configuration.TreeConfiguration).Assembly;
             try
             {
+                TestRunnerTest.Run();
                 new TestRunner().RunAllTests(asm);
             }
             catch (Exception e)

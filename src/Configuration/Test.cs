@@ -50,6 +50,44 @@ namespace BrilaZo.Configuration
 			return configuration;
 		}
 
+		/// <summary>
+		/// Throws when actual is not equal to expected, with the same type. A node stands for its
+		/// name, so a missing node (null) differs from any name.
+		/// </summary>
+		private static void Check(string what, object expected, object actual)
+		{
+			if (actual is ConfigurationNode)
+				actual = ((ConfigurationNode)actual).Name;
+			if (!Object.Equals(expected, actual))
+				throw new Exception(what + ": expected " + Show(expected) + ", got " + Show(actual));
+		}
+
+		private static string Show(object value)
+		{
+			return (value == null) ? "null" : value + " (" + value.GetType().Name + ")";
+		}
+
+		/// <summary>
+		/// Lists a collection's items (nodes by name) sorted, so that two collections compare in
+		/// any order.
+		/// </summary>
+		private static string Items(ICollection items)
+		{
+			ArrayList list = new ArrayList();
+			foreach (object item in items)
+				list.Add(Show(item is ConfigurationNode ? ((ConfigurationNode)item).Name : item));
+			list.Sort(StringComparer.Ordinal);
+			return String.Join(", ", (string[])list.ToArray(typeof(string)));
+		}
+
+		/// <summary>
+		/// Cuts a date down to whole units of ticks, such as TimeSpan.TicksPerMinute.
+		/// </summary>
+		private static DateTime Truncate(DateTime date, long ticks)
+		{
+			return date.AddTicks(-(date.Ticks % ticks));
+		}
+
 		[BrilaZo.UnitTest.TestMethod]
 		public static void TestPathSyntax()
 		{
@@ -60,6 +98,13 @@ namespace BrilaZo.Configuration
 			configuration["node1/node2/key2"] = "2";
 			configuration["rootkey1"] = "root1";
 			configuration["/rootkey2"] = "root2";
+			string[] paths = { "node1/node2/key1", "node1/node2/key2", "rootkey1", "rootkey2" };
+			string[] values = { "1", "2", "root1", "root2" };
+			for (int i = 0; i < paths.Length; i++)
+			{
+				Check(paths[i], values[i], configuration[paths[i]]);
+				Check("/" + paths[i], values[i], configuration["/" + paths[i]]);
+			}
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -73,6 +118,12 @@ namespace BrilaZo.Configuration
 			DateTime now = DateTime.Now;
 			configuration["/node/DateTimeKey"] = now;
 			configuration["/node/EnumKey"] = Digits.Eight;
+			Check("/node/StringKey", "abc", configuration["/node/StringKey"]);
+			Check("/node/IntKey", 123, configuration["/node/IntKey"]);
+			Check("/node/DoubleKey", 123.45678, configuration["/node/DoubleKey"]);
+			Check("/node/BooleanKey", true, configuration["/node/BooleanKey"]);
+			Check("/node/DateTimeKey", now, configuration["/node/DateTimeKey"]);
+			Check("/node/EnumKey", Digits.Eight, configuration["/node/EnumKey"]);
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -80,6 +131,7 @@ namespace BrilaZo.Configuration
 		{
 			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
 			configuration["/Node1/Node2/Key"] = "abc";
+			Check("/node1/NODE2/key", "abc", configuration["/node1/NODE2/key"]);
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -89,6 +141,7 @@ namespace BrilaZo.Configuration
 			// Assigning null to a key under a node that does not exist is the case tested here.
 			// TestRemoveKey uses the same null assignment to remove keys.
 			configuration["/NonExistingNode/ThisKeyShouldNotExist"] = null;
+			Check("/NonExistingNode/ThisKeyShouldNotExist", null, configuration["/NonExistingNode/ThisKeyShouldNotExist"]);
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -102,6 +155,7 @@ namespace BrilaZo.Configuration
 			{
 				string key = (string)item;
 			}
+			Check("keys of a missing path", 0, configuration.Keys["/NonExistingNode1/NonExistingNode2"].Count);
 
 			configuration["/node1/node2/key1"] = "abcdef";
 			configuration["/node1/node2/key2"] = 123;
@@ -110,6 +164,7 @@ namespace BrilaZo.Configuration
 			ICollection keys = configuration.Keys["/node1/node2"];
 			string[] keyArray = new string[keys.Count];
 			keys.CopyTo(keyArray, 0);
+			Check("keys of /node1/node2", Items(new string[] { "key1", "key2", "key3" }), Items(keyArray));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -120,6 +175,7 @@ namespace BrilaZo.Configuration
 			foreach (object value in configuration.Values["/NonExistingNode1/NonExistingNode2"])
 			{
 			}
+			Check("values of a missing path", 0, configuration.Values["/NonExistingNode1/NonExistingNode2"].Count);
 
 			configuration["/node1/node2/key1"] = "abcdef";
 			configuration["/node1/node2/key2"] = 123;
@@ -129,6 +185,7 @@ namespace BrilaZo.Configuration
 			ICollection values = configuration.Values["/node1/node2"];
 			object[] valueArray = new object[values.Count];
 			values.CopyTo(valueArray, 0);
+			Check("values of /node1/node2", Items(new object[] { "abcdef", 123, now }), Items(valueArray));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -140,6 +197,7 @@ namespace BrilaZo.Configuration
 			{
 				ConfigurationNode node = (ConfigurationNode)item;
 			}
+			Check("nodes of a missing path", 0, configuration.Nodes["/NonExistingNode1/NonExistingNode2"].Count);
 
 			configuration["/node1/node2/key1"] = "abc";
 			configuration["/node1/node2/key2"] = 123;
@@ -155,6 +213,7 @@ namespace BrilaZo.Configuration
 			StringCollection nodeNames = new StringCollection();
 			foreach (ConfigurationNode node in nodeArray)
 				nodeNames.Add(node.Name);
+			Check("nodes of /node1", Items(new string[] { "node2", "node3", "node4" }), Items(nodeNames));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -175,7 +234,9 @@ namespace BrilaZo.Configuration
 				}
 			}
 
-			configuration.Save();
+			Check("/node1/node2", "node2", configuration.FindNode("/node1/node2"));
+			Check("/node1/node2/node3", "node3", configuration.FindNode("/node1/node2/node3"));
+			Check("Save", true, configuration.Save());
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -183,10 +244,10 @@ namespace BrilaZo.Configuration
 		{
 			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
 			configuration["/node1/node2/node3/node4/key1"] = "find";
-			configuration.FindNode("/node1/node2/node3");
-			configuration.FindNode("/node1/node2/node3/node4");
+			Check("/node1/node2/node3", "node3", configuration.FindNode("/node1/node2/node3"));
+			Check("/node1/node2/node3/node4", "node4", configuration.FindNode("/node1/node2/node3/node4"));
 			// This path was never written, so the lookup covers a node that does not exist.
-			configuration.FindNode("/node5/node6/node7/node8");
+			Check("/node5/node6/node7/node8", null, configuration.FindNode("/node5/node6/node7/node8"));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -196,8 +257,10 @@ namespace BrilaZo.Configuration
 			configuration["/node1/node2/node3/node4/key1"] = "delete me";
 			// Removing node3 also drops node4 and key1 beneath it. node2 is looked up afterwards
 			// to check that the parent survives.
-			configuration.RemoveNode("/node1/node2/node3");
-			configuration.FindNode("/node1/node2");
+			Check("RemoveNode /node1/node2/node3", true, configuration.RemoveNode("/node1/node2/node3"));
+			Check("/node1/node2/node3", null, configuration.FindNode("/node1/node2/node3"));
+			Check("/node1/node2/node3/node4", null, configuration.FindNode("/node1/node2/node3/node4"));
+			Check("/node1/node2", "node2", configuration.FindNode("/node1/node2"));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -210,9 +273,11 @@ namespace BrilaZo.Configuration
 			// Assigning null removes the key. Only key1 and key3 should then be listed for node4.
 			configuration["/node1/node2/node3/node4/key2"] = null;
 			ICollection keys = configuration.Keys["/node1/node2/node3/node4"];
-			configuration.FindNode("/node1/node2/node3/node4");
+			Check("keys of node4", Items(new string[] { "key1", "key3" }), Items(keys));
+			Check("/node1/node2/node3/node4", "node4", configuration.FindNode("/node1/node2/node3/node4"));
 			configuration["/node1/node2/node3/node4/key1"] = null;
 			configuration["/node1/node2/node3/node4/key3"] = null;
+			Check("keys of node4 at last", 0, configuration.Keys["/node1/node2/node3/node4"].Count);
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -232,6 +297,9 @@ namespace BrilaZo.Configuration
 			ICollection nodes = configuration.Nodes["/"];
 			ICollection keys = configuration.Keys["/"];
 			ICollection values = configuration.Values["/"];
+			Check("nodes of /", Items(new string[] { "node1", "node2", "node3" }), Items(nodes));
+			Check("keys of /", Items(new string[] { "rootkey1", "rootkey2" }), Items(keys));
+			Check("values of /", Items(new object[] { 1, "two" }), Items(values));
 
 			// Clear is called between two reads of the root's nodes, keys and values, so the reads
 			// can be compared before and after.
@@ -240,6 +308,7 @@ namespace BrilaZo.Configuration
 			nodes = configuration.Nodes["/"];
 			keys = configuration.Keys["/"];
 			values = configuration.Values["/"];
+			Check("nodes, keys and values of / after Clear", 0, nodes.Count + keys.Count + values.Count);
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -254,9 +323,13 @@ namespace BrilaZo.Configuration
 			// The file is reopened without being deleted, so the value has to round-trip through
 			// the file by way of the custom type converter for MyClass.
 			configuration = (XmlConfiguration)CreateTreeConfigurationInstance(false);
-			configuration.Load();
+			Check("Load", true, configuration.Load());
 			BrilaZo.CustomTypeConverters.MyClass loadedMyClass =
 				(BrilaZo.CustomTypeConverters.MyClass)configuration["/MyClassSetting"];
+			Check("/MyClassSetting loaded", true, loadedMyClass != null);
+			Check("MyClass.Text", myClass.Text, loadedMyClass.Text);
+			Check("MyClass.Number", myClass.Number, loadedMyClass.Number);
+			Check("MyClass.Date", Truncate(myClass.Date, TimeSpan.TicksPerSecond), Truncate(loadedMyClass.Date, TimeSpan.TicksPerSecond));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -281,11 +354,24 @@ namespace BrilaZo.Configuration
 			configuration.Save();
 
 			configuration = CreateTreeConfigurationInstance(false);
-			configuration.Load();
+			Check("Load", true, configuration.Load());
 			DateTime loadedDate = (DateTime)configuration["/node1/node2/key3"];
+			Check("/node1/node2/key3", Truncate(now, TimeSpan.TicksPerMinute), Truncate(loadedDate, TimeSpan.TicksPerMinute));
 			ICollection keys = configuration.Keys["/node1/node2"];
 			ICollection nodes = configuration.Nodes["/node1"];
 			Font loadedFont = (Font)configuration["/Font"];
+			Check("rootkey1", "root1", configuration["rootkey1"]);
+			Check("/rootkey2", "root2", configuration["/rootkey2"]);
+			Check("/node1/node2/key1", "abc", configuration["/node1/node2/key1"]);
+			Check("/node1/node2/key2", 123, configuration["/node1/node2/key2"]);
+			Check("/node1/node3/key1", true, configuration["/node1/node3/key1"]);
+			Check("/node1/node4/node5/node6/key1", "hi!", configuration["/node1/node4/node5/node6/key1"]);
+			Check("/node1/node4/node7/node8/key1", 123.4567, configuration["/node1/node4/node7/node8/key1"]);
+			Check("/node9/key1", Digits.Eight, configuration["/node9/key1"]);
+			Check("/Colors/Foreground", SystemColors.WindowText, configuration["/Colors/Foreground"]);
+			Check("/Font", font, loadedFont);
+			Check("keys of /node1/node2", Items(new string[] { "key1", "key2", "key3" }), Items(keys));
+			Check("nodes of /node1", Items(new string[] { "node2", "node3", "node4" }), Items(nodes));
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -314,9 +400,15 @@ namespace BrilaZo.Configuration
 			// Passing false keeps the file that was just saved, so Load reads back what this run
 			// wrote instead of an empty store.
 			configuration = CreateTreeConfigurationInstance(false);
-			configuration.Load();
+			Check("Load", true, configuration.Load());
+			Check("/french/number", number, configuration["/french/number"]);
+			Check("/southafrican/number", number, configuration["/southafrican/number"]);
 			DateTime frenchDate = (DateTime)configuration["/french/date"];
 			DateTime southAfricanDate = (DateTime)configuration["/southafrican/date"];
+			Check("/french/date", Truncate(date, TimeSpan.TicksPerMinute), Truncate(frenchDate, TimeSpan.TicksPerMinute));
+			Check("/southafrican/date", Truncate(date, TimeSpan.TicksPerMinute), Truncate(southAfricanDate, TimeSpan.TicksPerMinute));
+			Check("culture of the root", "fr-FR", configuration.Culture);
+			Check("culture of southafrican", "af-ZA", configuration.FindNode("/southafrican").Culture);
 		}
 	}
 }
