@@ -98,15 +98,16 @@ namespace BrilaZo.Configuration
             // Remove the leading separator first because otherwise there would be
             // an empty first segment
             string tempPath = path.TrimStart(m_separators);
-            // Split always returns at least one element, so an empty input gives one empty segment
-            // and a Length of 1, not 0.
-            string[] pathSegments = tempPath.Split(m_separators);
+            // Split always returns at least one element, so an empty path, or one of separators
+            // only, is given no segments and a Length of 0.
+            string[] pathSegments = (tempPath.Length > 0) ? tempPath.Split(m_separators) : new string[0];
             if(pathSegments.Length > 0)
             {
                 m_path = pathSegments;
                 m_currentSegmentIdx = (m_path.Length > 0) ? 0 : -1;
                 return;
             }
+            m_path = pathSegments;
             m_currentSegmentIdx = -1;
         }
 

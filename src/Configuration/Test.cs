@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
+using System.Threading;
 
 namespace BrilaZo.Configuration
 {
@@ -105,6 +106,29 @@ namespace BrilaZo.Configuration
 				Check(paths[i], values[i], configuration[paths[i]]);
 				Check("/" + paths[i], values[i], configuration["/" + paths[i]]);
 			}
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestEmptyPath()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node1/key1"] = "1";
+			foreach (string path in new string[] { "", "/" })
+			{
+				try
+				{
+					configuration[path] = "x";
+					throw new Exception("Setting \"" + path + "\" did not throw");
+				}
+				catch (ArgumentException)
+				{
+				}
+				Check("RemoveNode(\"" + path + "\")", false, configuration.RemoveNode(path));
+			}
+			Check("keys of /", 0, configuration.Keys["/"].Count);
+			Check("/node1/key1", "1", configuration["/node1/key1"]);
+			ConfigurationNode rootNode = configuration.FindNode("/");
+			Check("CreateSubNode(\"/\") gives the node itself", true, rootNode.CreateSubNode(new ConfigurationPath("/")) == rootNode);
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
@@ -264,6 +288,16 @@ namespace BrilaZo.Configuration
 		}
 
 		[BrilaZo.UnitTest.TestMethod]
+		public static void TestRemoveMissingNode()
+		{
+			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
+			configuration["/node1/key1"] = "1";
+			Check("RemoveNode /node1/missing", false, configuration.RemoveNode("/node1/missing"));
+			Check("RemoveNode /node1", true, configuration.RemoveNode("/node1"));
+			Check("/node1", null, configuration.FindNode("/node1"));
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
 		public static void TestRemoveKey()
 		{
 			TreeConfiguration configuration = CreateTreeConfigurationInstance(true);
@@ -372,6 +406,45 @@ namespace BrilaZo.Configuration
 			Check("/Font", font, loadedFont);
 			Check("keys of /node1/node2", Items(new string[] { "key1", "key2", "key3" }), Items(keys));
 			Check("nodes of /node1", Items(new string[] { "node2", "node3", "node4" }), Items(nodes));
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestSaveInCurrentFolder()
+		{
+			string folder = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = Path.GetTempPath();
+			try
+			{
+				File.Delete("TreeConfigurationTest.cfg");
+				XmlConfiguration configuration = new XmlConfiguration("TreeConfigurationTest.cfg", "MyApplication");
+				configuration["key1"] = "abc";
+				Check("Save", true, configuration.Save());
+				Check("TreeConfigurationTest.cfg saved", true, File.Exists("TreeConfigurationTest.cfg"));
+				File.Delete("TreeConfigurationTest.cfg");
+			}
+			finally
+			{
+				Environment.CurrentDirectory = folder;
+			}
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestLoadOtherXml()
+		{
+			XmlConfiguration configuration = (XmlConfiguration)CreateTreeConfigurationInstance(true);
+			string[] files = { "<Other><x/></Other>",
+				"<Configuration xmlns='urn:xmlns:brilazo-com:configuration'><x/></Configuration>" };
+			foreach (string xml in files)
+			{
+				File.WriteAllText(configuration.Filename, xml);
+				bool loaded = true;
+				// Load runs on its own thread, so that a Load that never returns fails the test.
+				Thread thread = new Thread(delegate() { loaded = configuration.Load(); });
+				thread.IsBackground = true;
+				thread.Start();
+				Check("Load of " + xml + " returned", true, thread.Join(10000));
+				Check("Load of " + xml, false, loaded);
+			}
 		}
 
 		[BrilaZo.UnitTest.TestMethod]

@@ -69,8 +69,8 @@ namespace BrilaZo.Configuration
 
                 ConfigurationPath tempPath = new ConfigurationPath(cfgPath.GetCurrentSegmentParentPath());
                 ConfigurationNode node;
-                // A single segment such as "x" gives the parent path "/", which parses to one
-                // empty segment and so resolves to the root node in FindSubNode.
+                // A single segment such as "x" gives the parent path "/", which has no segments
+                // and so stands for the root node.
                 if (tempPath.Length == 0)
                     node = m_rootNode;
                 else
@@ -155,8 +155,8 @@ namespace BrilaZo.Configuration
         /// </summary>
         public bool RemoveNode(string nodePath)
         {
-            // Removing a top-level node returns false: a path with one segment has the parent path
-            // "/", and the loop below works only from that parent.
+            // A path with one segment has the parent path "/", which FindSubNode resolves to the
+            // root node.
             ConfigurationPath path = new ConfigurationPath(nodePath);
             if(path.Length == 0)
                 return false;
@@ -170,10 +170,10 @@ namespace BrilaZo.Configuration
                 ConfigurationNode node = m_rootNode.FindSubNode(nodeParentPath);
                 if (node != ConfigurationNode.NullNode)
                 {
-                    // True is returned once the parent exists, even if no child by that name was
-                    // there to remove.
+                    // True only when a child by that name was there to remove.
+                    int count = node.Nodes.Count;
                     node.RemoveSubNode(lastSegment);
-                    return true;
+                    return node.Nodes.Count < count;
                 }
             }
             return false;

@@ -80,12 +80,14 @@ namespace BrilaZo.Configuration
                 {
                     // Find "Configuration" element (root element)
                     while(nav.NodeType != XPathNodeType.Element || nav.Name != ROOT_ELEMENT_NAME)
-                        nav.MoveToNext();
+                        if(!nav.MoveToNext())
+                            return false;
                     if(nav.MoveToFirstChild())
                     {
                         // Find root node
                         while(nav.NodeType != XPathNodeType.Element || nav.Name != NODE_ELEMENT_NAME)
-                            nav.MoveToNext();
+                            if(!nav.MoveToNext())
+                                return false;
                         // Hook up temporary assembly load event handler
                         AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(OnTypeConverterResolveAssembly);
                         // The culture of the root Node element, if present, replaces the
@@ -141,8 +143,7 @@ namespace BrilaZo.Configuration
             try
             {
                 // When the file exists, the combined mode value is used to open it; otherwise its
-                // directory is created first. A filename with no directory part gives an empty
-                // directory name.
+                // directory is created first.
                 FileInfo cfgFile = new FileInfo (m_filename);
                 // Construct the file mode to open in
                 // CreateNew throws an exception if file already exists
@@ -152,7 +153,7 @@ namespace BrilaZo.Configuration
                     fileMode |= FileMode.Truncate;
                 else
                     // Create all directories that don't exist
-                    Directory.CreateDirectory(Path.GetDirectoryName(cfgFile.ToString()));
+                    Directory.CreateDirectory(Path.GetDirectoryName(cfgFile.FullName));
 
                 fs = cfgFile.Open (fileMode, FileAccess.ReadWrite, FileShare.Read);
                 sw = new StreamWriter(fs, Encoding.UTF8);
