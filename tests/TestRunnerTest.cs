@@ -6,12 +6,14 @@ namespace BrilaZo.Tests
 {
     /// <summary>
     /// Checks TestRunner's rules by running it on this assembly: of the methods below, only the
-    /// static, parameterless one marked [TestMethod] may run, and what it throws reaches the caller.
+    /// static, parameterless ones marked [TestMethod] may run, and what one throws, or a false
+    /// result, reaches the caller.
     /// </summary>
     public class TestRunnerTest
     {
         private static string s_ran = String.Empty;
         private static bool s_throw;
+        private static bool s_returnFalse;
 
         [TestMethod]
         private static void Marked()
@@ -19,6 +21,13 @@ namespace BrilaZo.Tests
             s_ran += " Marked";
             if (s_throw)
                 throw new ApplicationException("Marked threw");
+        }
+
+        [TestMethod]
+        private static bool MarkedReturningBool()
+        {
+            s_ran += " MarkedReturningBool";
+            return !s_returnFalse;
         }
 
         [TestMethod]
@@ -38,23 +47,37 @@ namespace BrilaZo.Tests
             s_ran += " Unmarked";
         }
 
-        public static void Run()
+        private static Exception RunAllTests()
         {
-            Assembly asm = typeof(TestRunnerTest).Assembly;
-            new TestRunner().RunAllTests(asm);
-            if (s_ran != " Marked")
-                throw new Exception("TestRunner ran" + s_ran + " instead of Marked alone");
-            s_throw = true;
             try
             {
-                new TestRunner().RunAllTests(asm);
+                new TestRunner().RunAllTests(typeof(TestRunnerTest).Assembly);
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                if (e.InnerException is ApplicationException && e.InnerException.Message == "Marked threw")
-                    return;
+                return e;
             }
-            throw new Exception("TestRunner did not pass on what a marked method threw");
+            return null;
+        }
+
+        public static void Run()
+        {
+            Exception e = RunAllTests();
+            if (e != null)
+                throw new Exception("TestRunner failed on passing methods", e);
+            string[] ran = s_ran.Trim().Split(' ');
+            Array.Sort(ran, StringComparer.Ordinal);
+            if (String.Join(" ", ran) != "Marked MarkedReturningBool")
+                throw new Exception("TestRunner ran" + s_ran + " instead of Marked and MarkedReturningBool");
+            s_throw = true;
+            e = RunAllTests();
+            if (!(e is TargetInvocationException) || e.InnerException.Message != "Marked threw")
+                throw new Exception("TestRunner did not pass on what a marked method threw", e);
+            s_throw = false;
+            s_returnFalse = true;
+            e = RunAllTests();
+            if (e == null || e.Message.IndexOf("MarkedReturningBool") < 0)
+                throw new Exception("TestRunner did not report a marked method's false result", e);
         }
     }
 }

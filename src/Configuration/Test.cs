@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 
@@ -364,6 +365,42 @@ namespace BrilaZo.Configuration
 			Check("MyClass.Text", myClass.Text, loadedMyClass.Text);
 			Check("MyClass.Number", myClass.Number, loadedMyClass.Number);
 			Check("MyClass.Date", Truncate(myClass.Date, TimeSpan.TicksPerSecond), Truncate(loadedMyClass.Date, TimeSpan.TicksPerSecond));
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestCustomTypeConverterComma()
+		{
+			XmlConfiguration configuration = (XmlConfiguration)CreateTreeConfigurationInstance(true);
+			configuration["/MyClassSetting"] = new BrilaZo.CustomTypeConverters.MyClass("a,b", 1, DateTime.Now);
+			Check("Save", true, configuration.Save());
+			configuration = (XmlConfiguration)CreateTreeConfigurationInstance(false);
+			Check("Load", true, configuration.Load());
+			Check("MyClass.Text", "a,b", ((BrilaZo.CustomTypeConverters.MyClass)configuration["/MyClassSetting"]).Text);
+		}
+
+		[BrilaZo.UnitTest.TestMethod]
+		public static void TestCustomTypeConverterCulture()
+		{
+			CultureInfo currentCulture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				// Saved in en-US, the configuration's culture, while the current culture is de-DE,
+				// and loaded while it is fr-FR.
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+				XmlConfiguration configuration = (XmlConfiguration)CreateTreeConfigurationInstance(true);
+				configuration.Culture = "en-US";
+				DateTime date = new DateTime(2020, 1, 2, 3, 4, 5);
+				configuration["/MyClassSetting"] = new BrilaZo.CustomTypeConverters.MyClass("text", 1, date);
+				Check("Save", true, configuration.Save());
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+				configuration = (XmlConfiguration)CreateTreeConfigurationInstance(false);
+				Check("Load", true, configuration.Load());
+				Check("MyClass.Date", date, ((BrilaZo.CustomTypeConverters.MyClass)configuration["/MyClassSetting"]).Date);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = currentCulture;
+			}
 		}
 
 		[BrilaZo.UnitTest.TestMethod]

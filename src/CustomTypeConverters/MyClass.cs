@@ -4,8 +4,8 @@ using System.ComponentModel;
 namespace BrilaZo.CustomTypeConverters
 {
     /// <summary>
-    /// Converts MyClass to and from the form "text,number,date". Text that contains a comma will
-    /// break the round trip, because parsing splits on every comma.
+    /// Converts MyClass to and from the form "text,number,date", with the number and the date in
+    /// the culture given. Text may contain commas: the number and the date are the last two fields.
     /// </summary>
     public class MyClassConverter : TypeConverter
     {
@@ -20,9 +20,11 @@ namespace BrilaZo.CustomTypeConverters
             if(value is string)
             {
                 string[] values = ((string)value).Split(new char[] {','});
-                // Integer and date parsing here use the current thread culture, not the culture
-                // argument that LoadNode passes in.
-                return new MyClass(values[0], Int32.Parse(values[1]), DateTime.Parse(values[2]));
+                // The number and the date are the last two fields; the text before them keeps its
+                // commas. A null culture stands for the current culture.
+                int last = values.Length - 1;
+                return new MyClass(String.Join(",", values, 0, last - 1),
+                    Int32.Parse(values[last - 1], culture), DateTime.Parse(values[last], culture));
             }
             return base.ConvertFrom(context, culture, value);
         }
@@ -31,9 +33,8 @@ namespace BrilaZo.CustomTypeConverters
             if (destinationType == typeof(string))
             {
                 MyClass myClass = value as MyClass;
-                // Dates are written with the current culture's default format, so the file reads
-                // back correctly only under a compatible culture.
-                return myClass.Text + "," + myClass.Number + "," + myClass.Date.ToString();
+                // Dates are written with the culture's default format, which keeps the seconds.
+                return myClass.Text + "," + myClass.Number.ToString(culture) + "," + myClass.Date.ToString(culture);
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

@@ -67,10 +67,11 @@ namespace BrilaZo.UnitTest
                     {
                         if(mi.ReturnType == typeof(bool))
                         {
-                            // A bool result is read but not reported, so a test that fails by
-                            // returning false goes unnoticed; only exceptions surface, and they
-                            // stop the run.
+                            // A false result surfaces as an exception, as a test's own exceptions
+                            // do, and stops the run.
                             bool bSuccess = (bool)mi.Invoke (null, null);
+                            if(!bSuccess)
+                                throw new Exception("Test method " + mi.DeclaringType + "." + mi.Name + " returned false");
                         }
                         else
                             mi.Invoke (null, null);
