@@ -417,6 +417,9 @@ namespace BrilaZo.Configuration
 			configuration["/node1/node4/node5/node6/key1"] = "hi!";
 			configuration["/node1/node4/node7/node8/key1"] = 123.4567;
 			configuration["/node9/key1"] = Digits.Eight;
+			// node10 holds only the empty node11, so it is saved as a Node element with no children,
+			// before node9's key1.
+			configuration.FindNode("/node9").CreateSubNode(new ConfigurationPath("node10/node11"));
 			// The color and the font are non-primitive types. They are read back after Load to
 			// check round-tripping through the file.
 			configuration["/Colors/Foreground"] = SystemColors.WindowText;

@@ -226,14 +226,13 @@ namespace BrilaZo.Configuration
                     ConfigurationNode subNode = node.CreateSubNode(path);
                     string culture = nav.GetAttribute(CULTURE_ATTRIBUTE, String.Empty);
                     subNode.Culture = culture;
+                    // The recursive call moves a copy of the navigator, so MoveToNext below goes on
+                    // among this Node element's siblings, also when it has no children.
                     // Check if node has a specific culture
                     if(subNode.Culture.Length > 0 && String.Compare (subNode.Culture, cultureInfo.Name, true) != 0)
-                        LoadNode (subNode, nav, new CultureInfo(subNode.Culture));
+                        LoadNode (subNode, nav.Clone(), new CultureInfo(subNode.Culture));
                     else
-                        LoadNode (subNode, nav, cultureInfo);
-                    // The recursive call leaves the navigator on a child, so it is moved back to
-                    // the Node element before MoveToNext continues among the siblings.
-                    nav.MoveToParent();
+                        LoadNode (subNode, nav.Clone(), cultureInfo);
                 }
                 else if(nav.Name == KEY_ELEMENT_NAME)
                 {
