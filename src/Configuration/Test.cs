@@ -26,8 +26,8 @@ namespace BrilaZo.Configuration
 
 		/// <summary>
 		/// Every test gets its store from here. With deleteExistingFile true, the file left by an
-		/// earlier test is removed first, so the test starts empty. Any exception is swallowed and
-		/// null is returned, so a test then fails at its first indexer use and not here.
+		/// earlier test is removed first, so the test starts empty. An exception here fails the
+		/// test with its real cause.
 		/// </summary>
 		private static TreeConfiguration CreateTreeConfigurationInstance(bool deleteExistingFile)
 		{
@@ -45,8 +45,9 @@ namespace BrilaZo.Configuration
 				// "MyApplication" is passed to the store along with the file name.
 				configuration = new XmlConfiguration(fileName, "MyApplication");
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				throw new Exception("Cannot create the store " + fileName, e);
 			}
 
 			return configuration;
@@ -446,6 +447,8 @@ namespace BrilaZo.Configuration
 			Check("/Font", font, loadedFont);
 			Check("keys of /node1/node2", Items(new string[] { "key1", "key2", "key3" }), Items(keys));
 			Check("nodes of /node1", Items(new string[] { "node2", "node3", "node4" }), Items(nodes));
+			font.Dispose();
+			loadedFont.Dispose();
 		}
 
 		[BrilaZo.UnitTest.TestMethod]

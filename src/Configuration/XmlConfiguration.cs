@@ -97,8 +97,6 @@ namespace BrilaZo.Configuration
                             m_rootNode.Culture = culture;
                         CultureInfo cultureInfo = m_rootNode.Culture.Length > 0 ? new CultureInfo(m_rootNode.Culture) : CultureInfo.CurrentCulture;
                         retVal = LoadNode(m_rootNode, nav, cultureInfo);
-                        // Unhook temporary assembly load event handler
-                        AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(OnTypeConverterResolveAssembly);
                     }
                 }
                 return retVal;
@@ -115,6 +113,9 @@ namespace BrilaZo.Configuration
             }
             finally
             {
+                // Unhook temporary assembly load event handler
+                // (here, so that it is unhooked also when a culture name or a converter throws)
+                AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(OnTypeConverterResolveAssembly);
                 if (xtr != null)
                     xtr.Close();
                 if (xvr != null)
