@@ -163,7 +163,7 @@ namespace BrilaZo.Configuration
                 tw.Namespaces = true;
                 tw.WriteStartDocument();
                 tw.WriteStartElement(ROOT_ELEMENT_NAME);
-                tw.WriteAttributeString("name", Name);
+                tw.WriteAttributeString(NAME_ATTRIBUTE, Name);
                 tw.WriteAttributeString("version", "1.0");
                 // The default namespace is written as an attribute so that the elements land in
                 // the schema namespace that Load validates against.
@@ -288,7 +288,7 @@ namespace BrilaZo.Configuration
                 TypeConverter converter = TypeDescriptor.GetConverter(value.GetType());
                 if(converter != null && converter.CanConvertTo(typeof(string)))
                 {
-                    string strValue = (string)converter.ConvertToString(null, subCultureInfo, value);
+                    string strValue = converter.ConvertToString(null, subCultureInfo, value);
                     wr.WriteStartElement(KEY_ELEMENT_NAME);
                        wr.WriteAttributeString(NAME_ATTRIBUTE, key);
                        // The type is written as the full type name plus the simple assembly name,
