@@ -67,14 +67,14 @@ namespace BrilaZo.Configuration
                 string lastSegment = cfgPath.LastSegment;
                 cfgPath.MoveToLastSegment();
 
-                ConfigurationPath tempPath = new ConfigurationPath(cfgPath.GetCurrentSegmentParentPath());
+                ConfigurationPath parentPath = new ConfigurationPath(cfgPath.GetCurrentSegmentParentPath());
                 ConfigurationNode node;
                 // A single segment such as "x" gives the parent path "/", which has no segments
                 // and so stands for the root node.
-                if (tempPath.Length == 0)
+                if (parentPath.Length == 0)
                     node = m_rootNode;
                 else
-                    node = m_rootNode.FindSubNode(tempPath);
+                    node = m_rootNode.FindSubNode(parentPath);
 
                 if (node == ConfigurationNode.NullNode)
                     return null;
@@ -101,17 +101,16 @@ namespace BrilaZo.Configuration
                     // builds nodes "a" and "b".
                     cfgPath.MoveToLastSegment();
 
-                    ConfigurationPath tempPath = new ConfigurationPath(cfgPath.GetCurrentSegmentParentPath());
-                    ConfigurationNode attrNode = m_rootNode.FindSubNode(tempPath);
+                    ConfigurationPath parentPath = new ConfigurationPath(cfgPath.GetCurrentSegmentParentPath());
+                    node = m_rootNode.FindSubNode(parentPath);
                     // Create node if it does not exist
-                    if (attrNode ==  ConfigurationNode.NullNode)
+                    if (node ==  ConfigurationNode.NullNode)
                     {
                         // FindSubNode advanced the path cursor, so it must be rewound before
                         // CreateSubNode walks the same path again.
-                        tempPath.MoveToFirstSegment();
-                        attrNode = m_rootNode.CreateSubNode(tempPath);
+                        parentPath.MoveToFirstSegment();
+                        node = m_rootNode.CreateSubNode(parentPath);
                     }
-                    node = attrNode;
                 }
                 if (node != null)
                 {
@@ -141,11 +140,11 @@ namespace BrilaZo.Configuration
         /// </summary>
         public ConfigurationNode FindNode(string nodePath)
         {
-            ConfigurationNode cfg = m_rootNode.FindSubNode(new ConfigurationPath(nodePath));
-            if (cfg == ConfigurationNode.NullNode)
+            ConfigurationNode node = m_rootNode.FindSubNode(new ConfigurationPath(nodePath));
+            if (node == ConfigurationNode.NullNode)
                 return null;
             else
-                return cfg;
+                return node;
         }
 
         /// <summary>
