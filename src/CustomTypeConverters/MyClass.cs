@@ -46,11 +46,11 @@ namespace BrilaZo.CustomTypeConverters
         string m_text;
         int m_number;
         DateTime m_date;
-        public MyClass (string s, int i, DateTime dt)
+        public MyClass (string text, int number, DateTime date)
         {
-            m_text = s;
-            m_number = i;
-            m_date = dt;
+            m_text = text;
+            m_number = number;
+            m_date = date;
         }
         public string Text {get {return m_text;}}
         public int Number {get {return m_number;}}
